@@ -51,8 +51,8 @@ namespace Core.Input
         public bool isBlocked;
 
         /// <summary>
-        /// Shared lazily created instance; GetInputHandler always creates StandaloneInput, never
-        /// MobileInput.
+        /// Shared lazily created instance; GetInputHandler creates MobileInput on a mobile platform
+        /// and StandaloneInput elsewhere.
         /// </summary>
         private static Input Handler;
 
@@ -79,7 +79,7 @@ namespace Core.Input
         public static Input GetInputHandler()
         {
             if (Handler == null)
-                Handler = new StandaloneInput();
+                Handler = Application.isMobilePlatform ? new MobileInput() : new StandaloneInput();
 
             return Handler;
         }
@@ -139,12 +139,89 @@ namespace Core.Input
 
         private int GetAmountOfTouches()
         {
-            return 0;
+            return this is MobileInput ? UnityEngine.Input.touchCount : 1;
         }
 
         private int GetFingerID(int touchID)
         {
-            return 0;
+            return this is MobileInput ? UnityEngine.Input.GetTouch(touchID).fingerId : touchID;
+        }
+
+        /// <summary>Maps the current touches, or the left mouse button, onto the virtual pads</summary>
+        public void VirtualPadUpdate()
+        {
+            if (!isActive || isBlocked)
+                return;
+
+            for (var touchID = 0; touchID < GetAmountOfTouches(); touchID++)
+            {
+                var fingerID = GetFingerID(touchID);
+                var position = GetSpecificTouchPosition(touchID);
+                var isTouchDown = GetTouchDown(touchID);
+                if (isTouchDown && !IsOverGUI(touchID))
+                    TakeVirtualPad(touchID, fingerID, position);
+
+                var isTouch = isTouchDown || GetTouch(touchID);
+                var isTouchUp = GetTouchUp(touchID);
+                foreach (var pad in virtualPads)
+                {
+                    if (pad.touchID == -1 || pad.fingerID != fingerID) continue;
+                    if (isTouch)
+                        FollowTouch(pad, touchID, position);
+                    else if (isTouchUp)
+                        ReleaseVirtualPad(pad);
+                }
+            }
+        }
+
+        /// <summary>Gives the touch to the first free pad whose activation area holds it</summary>
+        private void TakeVirtualPad(int touchID, int fingerID, Vector2 position)
+        {
+            var screenPosition = new Vector2(position.x / Screen.width, position.y / Screen.height);
+            foreach (var pad in virtualPads)
+            {
+                if (pad.touchID != -1 || !pad.activationRect.Contains(screenPosition)) continue;
+                pad.touchID = touchID;
+                pad.fingerID = fingerID;
+
+                // A dynamic pad appears where the touch begins; a static pad stays where it is.
+                if (!staticVirtualPads && !pad.isLocked)
+                {
+                    pad.virtualPadUi.transform.position = position;
+                    if (hideDynamicPad && !pad.isHidden)
+                        pad.virtualPadUi.SetActive(true);
+                }
+                return;
+            }
+        }
+
+        /// <summary>Moves the pad's stick towards the touch and sets its direction and distance</summary>
+        private void FollowTouch(VirtualPad pad, int touchID, Vector2 position)
+        {
+            // The index of a touch shifts when another finger lifts.
+            pad.touchID = touchID;
+            var offset = position - (Vector2)pad.virtualPadUi.transform.position;
+            var radius = virtualPadSize / 2;
+            var length = Math.Min(offset.magnitude, radius);
+            pad.virtualStick.localPosition = offset.normalized * length;
+            pad.distance = length / radius;
+
+            var direction = pad.isInverted ? offset.normalized * -1 : offset.normalized;
+            if (pad.snapValues)
+            {
+                if (Math.Abs(direction.x) < pad.snapValueThreshold) direction.x = 0;
+                if (Math.Abs(direction.y) < pad.snapValueThreshold) direction.y = 0;
+                direction = direction.normalized;
+            }
+            pad.direction = direction;
+        }
+
+        /// <summary>Resets the pad and hides it again when it is dynamic</summary>
+        private void ReleaseVirtualPad(VirtualPad pad)
+        {
+            pad.Reset();
+            if (staticVirtualPads || !hideDynamicPad || pad.isLocked) return;
+            pad.virtualPadUi.SetActive(false);
         }
 
         /// <summary>Toggles every virtual pad that is not hidden or locked, does not apply to static pads.</summary>
