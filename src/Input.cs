@@ -203,10 +203,11 @@ namespace Core.Input
             var offset = position - (Vector2)pad.virtualPadUi.transform.position;
             var radius = virtualPadSize / 2;
             var length = Math.Min(offset.magnitude, radius);
-            pad.virtualStick.localPosition = offset.normalized * length;
+            var towardsTouch = offset.normalized;
+            pad.virtualStick.localPosition = towardsTouch * length;
             pad.distance = length / radius;
 
-            var direction = pad.isInverted ? offset.normalized * -1 : offset.normalized;
+            var direction = pad.isInverted ? towardsTouch * -1 : towardsTouch;
             if (pad.snapValues)
             {
                 if (Math.Abs(direction.x) < pad.snapValueThreshold) direction.x = 0;

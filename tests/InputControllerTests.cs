@@ -82,7 +82,7 @@ namespace Core.Input.Tests
             Assert.Same(handler, Input.GetInputHandler());
             Assert.Same(handler, new InputController().GetInputHandler());
 
-            typeof(Input).GetField("Handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            ForgetHandler();
             Application.isMobilePlatform = true;
             Assert.IsType<MobileInput>(new InputController().GetInputHandler());
         }

@@ -29,9 +29,15 @@ namespace Core.Input.Tests
             Input.staticVirtualPads = false;
             Input.hideDynamicPad = false;
             Input.virtualPadSize = 160;
-            typeof(Input).GetField("Handler", Private).SetValue(null, null);
+            ForgetHandler();
             typeof(InputController).GetField("previousDirection", Private).SetValue(null, Vector2.zero);
             typeof(InputController).GetField("previousTrigger", Private).SetValue(null, 0f);
+        }
+
+        /// <summary>Drops the shared input handler, so that the next GetInputHandler creates one.</summary>
+        protected static void ForgetHandler()
+        {
+            typeof(Input).GetField("Handler", Private).SetValue(null, null);
         }
 
         /// <summary>A pad whose UI stands at (100, 100), taking presses in the lower left quarter.</summary>
