@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Core.Input.Tests
 {
-    /// <summary>Jobs 1, 2 and 9: InputController as Unity runs it, and the handler it uses.</summary>
+    /// <summary>InputController as Unity runs it, and the handler it uses.</summary>
     public class InputControllerTests : UnityHost
     {
         [Fact]

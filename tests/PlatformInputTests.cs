@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Core.Input.Tests
 {
-    /// <summary>Jobs 7 and 8: the mouse and touch handlers, read through Input.GetData.</summary>
+    /// <summary>The mouse and touch handlers, read through Input.GetData.</summary>
     public class PlatformInputTests : UnityHost
     {
         private static void CoverWithGui(Rect rect)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Core.Input.Tests
 {
-    /// <summary>Jobs 3 to 6 and the rules by which Input.VirtualPadUpdate maps presses onto pads.</summary>
+    /// <summary>The pad snapshot, visibility, layout and on/off, and the rules by which Input.VirtualPadUpdate maps presses onto pads.</summary>
     public class VirtualPadTests : UnityHost
     {
         private static StandaloneInput Start(params VirtualPad[] pads)
